@@ -1,0 +1,10 @@
+namespace Enterprise.Updater.Tasks.UpdaterTransactions
+{
+    /// <summary>
+    /// Checks that updated bases are usable.
+    /// </summary>
+    public interface IBasesSmokeTester
+    {
+        void PerformBasesSmokeTest();
+    }
+}
