@@ -1,7 +1,7 @@
 using Enterprise.Common.Localizing;
 using Enterprise.Common.Logging;
 using Enterprise.Configuration.Subsets.Updates;
-using Enterprise.Ksc.Integration.Interfaces;
+using Enterprise.Solveno.Integration.Interfaces;
 using Enterprise.Logging.AdvancedProtection;
 using Enterprise.Scheduling.Remote;
 using System;
@@ -11,8 +11,8 @@ namespace Enterprise.Updater.Tasks
     /// <summary>
     ///     Container for needed parameters in LoggingWrapper
     /// </summary>
-    /// <typeparam name="TKscNotifier"> Type of producte specific ksc notifier </typeparam>
-    public interface IUpdateTaskLoggingWrapperParameters<out TKscNotifier> where TKscNotifier : IProductSpecificKscEventsNotifier<KscEventSettingsFactoryBase>
+    /// <typeparam name="TSolvenoNotifier"> Type of producte specific Solveno notifier </typeparam>
+    public interface IUpdateTaskLoggingWrapperParameters<out TSolvenoNotifier> where TSolvenoNotifier : IProductSpecificSolvenoEventsNotifier<SolvenoEventSettingsFactoryBase>
     {
         /// <summary>
         ///     Object for providing release date of antivirus databases
@@ -35,9 +35,9 @@ namespace Enterprise.Updater.Tasks
         IComponentLogger<UpdaterEventType> Logger { get; }
 
         /// <summary>
-        ///     Notifier of KSC events
+        ///     Notifier of Solveno events
         /// </summary>
-        TKscNotifier KscEventsNotifier { get; }
+        TSolvenoNotifier SolvenoEventsNotifier { get; }
 
         /// <summary>
         ///     Progress reporter to wrap

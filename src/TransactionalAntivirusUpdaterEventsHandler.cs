@@ -5,7 +5,7 @@ namespace Enterprise.Updater.Tasks
 {
 	public sealed class TransactionalAntivirusUpdaterEventsHandler : UpdaterTransactions.IUpdaterEventsHandler
 	{
-		public TransactionalAntivirusUpdaterEventsHandler(IUpdateService updaterService)
+		public TransactionalAntivirusUpdaterEventsHandler(IUpdaterService updaterService)
 		{
 			_updaterService = updaterService;
 		}
@@ -28,6 +28,6 @@ namespace Enterprise.Updater.Tasks
 		{
 		}
 
-		private readonly IUpdateService _updaterService;
+		private readonly IUpdaterService _updaterService;
 	}
 }
