@@ -85,12 +85,12 @@ namespace Enterprise.Updater.Tasks
 				case UpdateResultCode.Success:
 				// Treated as a successful update.
 				case UpdateResultCode.UpdateKavForLinux:
-					return LastUpdateState.Success;
+					return LastUpdateState.Successful;
 				case UpdateResultCode.ErrorLicenseLimitReached:
 					return LastUpdateState.LicenseLimitReached;
 				// Any code not listed, including new ones, is reported as a failure.
 				default:
-					return LastUpdateState.Fail;
+					return LastUpdateState.Failure;
 			}
 		}
 

@@ -41,8 +41,8 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
                 }
                 
                 // Reload is queued only for a real update, not for other successful codes such as
-                // NoUpdatesAvailable.
-                if (antispamUpdateResult.UpdateResultCode == UpdateResultCode.UpdateSucceeded)
+                // UpToDate.
+                if (antispamUpdateResult.UpdateResultCode == UpdateResultCode.Success)
                 {
                     updaterOutprocControllersReloadManager.AddControllersToReload(ControllerParameters.BasesDependentControllersToReload);
                 }
@@ -56,7 +56,7 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
 
                 // Unlike antispam, an antiphishing failure does not return early; it is folded
                 // into the merged result.
-                if (antiphishingUpdateResult.UpdateResultCode == UpdateResultCode.UpdateSucceeded)
+                if (antiphishingUpdateResult.UpdateResultCode == UpdateResultCode.Success)
                 {
                     updaterOutprocControllersReloadManager.AddControllersToReload(_controllerParameters.AntiphishingBasesDependentControllerToReload);
                 }
@@ -64,7 +64,7 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
                 var downloadResult = GetAggregatedUpdateResult(antispamUpdateResult, antiphishingUpdateResult);
 
                 // Bases status is left untouched when neither part brought updates.
-                if (downloadResult.UpdateResultCode != UpdateResultCode.NoUpdatesAvailable)
+                if (downloadResult.UpdateResultCode != UpdateResultCode.UpToDate)
                 {
                     ControllerParameters.BasesStatusUpdater.OnBasesUpdated(GetBasesConsistencyState(downloadResult.UpdateResultCode));
                 }
@@ -77,8 +77,8 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
         }
 
         /// <summary>
-        /// Antispam is known to have succeeded here. Result is NoUpdatesAvailable only if both are,
-        /// the antiphishing code if it failed, else UpdateSucceeded.
+        /// Antispam is known to have succeeded here. Result is UpToDate only if both are,
+        /// the antiphishing code if it failed, else Success.
         /// </summary>
         private UpdateResult GetAggregatedUpdateResult(UpdateResult antispamUpdateResult, UpdateResult antiphishingUpdateResult)
         {
@@ -86,9 +86,9 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
             var updaterRequestedActions = antiphishingUpdateResult.UpdaterRequestedActions.Concat(antispamUpdateResult.UpdaterRequestedActions).ToArray();
             var updateReport = antiphishingUpdateResult.UpdateReport + System.Environment.NewLine + antispamUpdateResult.UpdateReport;
 
-            if (antiphishingUpdateResult.UpdateResultCode == UpdateResultCode.NoUpdatesAvailable && antispamUpdateResult.UpdateResultCode == UpdateResultCode.NoUpdatesAvailable)
+            if (antiphishingUpdateResult.UpdateResultCode == UpdateResultCode.UpToDate && antispamUpdateResult.UpdateResultCode == UpdateResultCode.UpToDate)
             {
-                return new UpdateResult(UpdateResultCode.NoUpdatesAvailable, updaterRequestedActions, updateReport);
+                return new UpdateResult(UpdateResultCode.UpToDate, updaterRequestedActions, updateReport);
             }
 
             if (!UpdateSucceeded(antiphishingUpdateResult.UpdateResultCode))
@@ -96,8 +96,8 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
                 return new UpdateResult(antiphishingUpdateResult.UpdateResultCode, updaterRequestedActions, updateReport);
             }
 
-            // Covers antispam NoUpdatesAvailable with antiphishing succeeding, and the reverse.
-            return new UpdateResult(UpdateResultCode.UpdateSucceeded, updaterRequestedActions, updateReport);
+            // Covers antispam UpToDate with antiphishing succeeding, and the reverse.
+            return new UpdateResult(UpdateResultCode.Success, updaterRequestedActions, updateReport);
         }
     }
 }

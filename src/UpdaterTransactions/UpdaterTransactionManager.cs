@@ -30,10 +30,10 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
     
         public void BeginTransaction()
         {
+            // Throws if a transaction is already marked as started for this subset type.
+            Guard.CheckFalse(UpdateTransactionIsInProgress, "Update transaction is already started: " + typeof (TUpdaterTransactionSubset));
             try
             {
-                // Backup runs before the in-progress check, so a second BeginTransaction
-                // overwrites the backup before the guard throws.
                 _basesBackuper.BackupBases();
             }
             catch (IOException)
@@ -43,8 +43,6 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
                 SaveUpdaterFailureToSubset(UpdateResultCode.LightBasesUpdateStoragePermissionProblem);
                 throw;
             }
-            // Throws if a transaction is already marked as started for this subset type.
-            Guard.CheckFalse(UpdateTransactionIsInProgress, "Update transaction is already started: " + typeof (TUpdaterTransactionSubset));
             // Set only after a successful backup, so a later rollback always has a backup to
             // restore.
             UpdateTransactionIsInProgress = true;
@@ -107,7 +105,7 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
         {
             var updaterStatusSubset = _configurationManager.Load<TUpdateStatusSubset>();
             updaterStatusSubset.ResultCode = resultCode;
-            updaterStatusSubset.Status = LastUpdateState.Failed;
+            updaterStatusSubset.Status = LastUpdateState.Failure;
             updaterStatusSubset.DateOfLastUpdate = DateTime.Now;
             _configurationManager.Save(updaterStatusSubset);
         }
