@@ -14,7 +14,7 @@ namespace Enterprise.Common.Licensing
 	/// </summary>
 	public sealed class IndexFileBasesStatus : IBasesStatus
 	{
-		public const string IndexFileName = "index.txt";
+		private const string IndexFileName = "index.txt";
 
 		public IndexFileBasesStatus(string basesFolder)
 		{
