@@ -83,6 +83,7 @@ namespace Enterprise.Updater.Tasks
 			switch (resultCode)
 			{
 				case UpdateResultCode.Success:
+				case UpdateResultCode.UpToDate:
 				// Treated as a successful update.
 				case UpdateResultCode.UpdateKavForLinux:
 					return LastUpdateState.Successful;

@@ -75,6 +75,7 @@ namespace Enterprise.Updater.Tasks.Tests
 
 		[Theory]
 		[InlineData(UpdateResultCode.Success, LastUpdateState.Successful)]
+		[InlineData(UpdateResultCode.UpToDate, LastUpdateState.Successful)]
 		[InlineData(UpdateResultCode.UpdateKavForLinux, LastUpdateState.Successful)]
 		[InlineData(UpdateResultCode.ErrorLicenseLimitReached, LastUpdateState.LicenseLimitReached)]
 		[InlineData(UpdateResultCode.InvalidBases, LastUpdateState.Failure)]
