@@ -60,6 +60,10 @@ namespace Enterprise.Updater.Tasks.Tests
 
 				File.Delete(folder["product/bases/mod.dll"]);
 				Assert.Throws<ModuleNotFoundException>(() => applier.ApplyUpdatedModulesIfNeed(restartRequested));
+
+				folder.Write("product/bases/UpdatingModules.xml", "<UpdatingModules />");
+				Assert.True(applier.ApplyUpdatedModulesIfNeed(restartRequested));
+				Assert.Equal("new crypto", folder.Read("product/x64/crypto_ssl_1_1.dll"));
 			}
 		}
 

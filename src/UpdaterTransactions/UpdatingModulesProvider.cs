@@ -26,8 +26,6 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
         /// </summary>
         public IEnumerable<ModuleDescription> GetModuleNames()
         {
-            // Lazy Concat: if the file's Modules element is missing and deserializes as null,
-            // enumeration throws.
             return GetModuleNamesFromFile(_pathToUpdatingModulesFile).Concat(_alwaysProvidedModules);
         }
 
@@ -51,7 +49,7 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
             if (!File.Exists(sourceFile))
                 return Enumerable.Empty<ModuleDescription>();
 
-            var modules = serializer.Deserialize(File.ReadAllText(sourceFile)).Modules;
+            var modules = serializer.Deserialize(File.ReadAllText(sourceFile)).Modules ?? new ModuleDescription[0];
             return modules;
         }
     }
