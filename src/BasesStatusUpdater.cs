@@ -43,7 +43,7 @@ namespace Enterprise.Updater.Tasks
 				
 				// For inconsistent bases, only the flag is cleared; the stored date and list are
 				// kept.
-				return new Action(SetUpdateStatusForIncosistentBases);
+				return new Action(SetUpdateStatusForInconsistentBases);
 			});
 
 			basesStatusUpdateAction();
@@ -64,7 +64,7 @@ namespace Enterprise.Updater.Tasks
 			});
 		}
 		
-		private void SetUpdateStatusForIncosistentBases()
+		private void SetUpdateStatusForInconsistentBases()
 		{
 			SetUpdateStatus(subset => subset.IsConsistent = false);
 		}

@@ -20,18 +20,18 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
         public void BackupBases()
         {
             // No per-item guard, so an exception stops the loop and later backupers are skipped.
-            _basesBackupers.ForEach(basesBackupers => basesBackupers.BackupBases());
+            _basesBackupers.ForEach(basesBackuper => basesBackuper.BackupBases());
         }
 
         public void RestoreBasesFromBackup()
         {
-            _basesBackupers.ForEach(basesBackupers => basesBackupers.RestoreBasesFromBackup());
+            _basesBackupers.ForEach(basesBackuper => basesBackuper.RestoreBasesFromBackup());
         }
 
         public bool AreBasesModified()
         {
             // Any short-circuits, so backupers after the first modified one are not queried.
-            return _basesBackupers.Any(basesBackupers => basesBackupers.AreBasesModified());
+            return _basesBackupers.Any(basesBackuper => basesBackuper.AreBasesModified());
         }
     }
 }

@@ -151,12 +151,12 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
             Thread.Sleep(3000);
         }
 
-        private void SendStatistics(bool isUpdateSuccessed)
+        private void SendStatistics(bool isUpdateSucceeded)
         {
             CriticalExceptionSafeHandle(
                 () =>
                     {
-                        this.ControllerParameters.UpdaterService.SendStatistics(isUpdateSuccessed);
+                        this.ControllerParameters.UpdaterService.SendStatistics(isUpdateSucceeded);
                     },
                 exception => this.ControllerParameters.Logger.WriteException(exception));
         }
