@@ -9,10 +9,10 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
     public interface ITransactionalUpdateController
     {
         event Action<int> UpdateProgressReported;
-    /// <summary>
-    /// Returns the result code instead of throwing on failure.
-    /// </summary>
-    Enterprise.Configuration.Subsets.Updates.UpdateResultCode Update();
+        /// <summary>
+        /// Returns the result code instead of throwing on failure.
+        /// </summary>
+        UpdateResultCode Update();
 
         void CancelUpdate();
     }

@@ -49,8 +49,7 @@ namespace Enterprise.Updater.Tasks.UpdaterTransactions
             if (!File.Exists(sourceFile))
                 return Enumerable.Empty<ModuleDescription>();
 
-            var modules = serializer.Deserialize(File.ReadAllText(sourceFile)).Modules ?? new ModuleDescription[0];
-            return modules;
+            return serializer.Deserialize(File.ReadAllText(sourceFile)).Modules ?? new ModuleDescription[0];
         }
     }
 }
